@@ -1,0 +1,270 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows.Media;
+using System.Windows;
+using System.Windows.Interop;
+using System.Windows.Input;
+using System.Windows.Media.Imaging;
+
+namespace EvteTo.Horizon.Client.SDK
+{
+  public partial class HorizonRemoteHost : HwndHost
+  {
+    private const int WM_SETFOCUS = 0x0007;
+    private const int WM_MOUSEACTIVATE = 0x0021;
+
+    private IHorizonSession mSession;
+    private RemoteHostWindow mHostWnd;
+    private IntPtr mRemoteWnd;
+    private BitmapSource mBitmap;
+    private DpiScale mDpiScale;
+    private WindowState mWindowState;
+    private bool mIsOffscreenMode;
+    private OffscreenRender mOffscreenRender;
+    private SuppressRedrawScope mSuppressRedrawScope;
+
+    /// <summary>
+    /// returnStatus becomes true only after every step succeeds. If subscribing throws, the base is
+    /// disposed so a half-built host does not linger.
+    /// </summary>
+    public HorizonRemoteHost(IHorizonSession session)
+    {
+      this.mSession = session;
+      this.mIsOffscreenMode = false;
+
+      bool returnStatus = false;
+      try
+      {
+        this.mHostWnd = null;
+        this.mRemoteWnd = IntPtr.Zero;
+        this.SizeChanged += this.OnSizeChanged;
+        PresentationSource.AddSourceChangedHandler(this, this.OnPresentationSourceChanged);
+        returnStatus = true;
+      }
+      finally
+      {
+        if(!returnStatus)
+        {
+          base.Dispose(true);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Undoes the two subscriptions made in the constructor.
+    /// </summary>
+    private void InternalDispose()
+    {
+      this.SizeChanged -= this.OnSizeChanged;
+      PresentationSource.RemoveSourceChangedHandler(this, this.OnPresentationSourceChanged);
+    }
+
+    /// <summary>
+    /// Each field is nulled after use, so calling this again neither disconnects twice nor disposes
+    /// the renderer twice.
+    /// </summary>
+    public void Destory()
+    {
+      IHorizonSession session = this.mSession;
+      if(null != session)
+      {
+        session.Disconnect();
+        this.mSession = null;
+      }
+
+      OffscreenRender offscreenRender = this.mOffscreenRender;
+      if(null != offscreenRender)
+      {
+        offscreenRender.Dispose();
+        this.mOffscreenRender = null;
+      }
+    }
+
+    public bool IsOffscreenMode
+    {
+      [return: MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+      get { return this.mIsOffscreenMode;}
+    }
+
+    /// <summary>
+    /// An empty HandleRef is returned when Create fails.
+    /// </summary>
+    protected override HandleRef BuildWindowCore(HandleRef hwndParent)
+    {
+      IntPtr hostWnd = hwndParent.Handle;
+      if(this.Create(hostWnd))
+      {
+        return new HandleRef(this, this.mHostWnd.Handle);
+      }
+
+      return new HandleRef();
+    }
+
+    /// <summary>
+    /// The IsWindow check keeps a handle that is already gone from being destroyed again.
+    /// </summary>
+    protected override void DestroyWindowCore(HandleRef hwnd)
+    {
+      IntPtr ptrRef;
+      ptrRef = hwnd.Handle;
+      if(OffscreenRender.IsWindow(ptrRef))
+      {
+        OffscreenRender.DestroyWindow(ptrRef);
+      }
+    }
+
+    /// <summary>
+    /// Focus and mouse activation are handed to the remote window so keyboard input reaches the
+    /// session rather than this host window.
+    /// </summary>
+    protected override IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+    {
+      switch(msg)
+      {
+        case WM_SETFOCUS:
+        case WM_MOUSEACTIVATE:
+          OffscreenRender.SetFocus(this.mRemoteWnd);
+          handled = true;
+          return IntPtr.Zero;
+      }
+
+      return base.WndProc(hwnd, msg, wParam, lParam, ref handled);
+    }
+
+    [return: MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    protected override bool TabIntoCore(TraversalRequest request)
+    {
+      if(OffscreenRender.IsWindow(this.mRemoteWnd))
+      {
+        OffscreenRender.SetFocus(this.mRemoteWnd);
+        return true;
+      }
+
+      return base.TabIntoCore(request);
+    }
+
+    /// <summary>
+    /// While minimized the session keeps its last size instead of being resized to the collapsed
+    /// layout.
+    /// </summary>
+    protected override Size ArrangeOverride(Size finalSize)
+    {
+      if (this.mWindowState != WindowState.Minimized)
+      {
+        double width = finalSize.Width;
+        double height = finalSize.Height;
+        this.OnResize(width, height);
+      }
+
+      return finalSize;
+    }    
+
+    /// <summary>
+    /// Draws only in offscreen mode. The transparent rectangle keeps the whole area hit-testable
+    /// before any bitmap exists, and the clip keeps the image inside the control.
+    /// </summary>
+    protected override void OnRender(DrawingContext drawingContext)
+    {
+      if(this.IsOffscreenMode)
+      {
+        Size renderSize = this.RenderSize;
+        Rect rect = new Rect(new Point(0.0, 0.0), renderSize);
+        drawingContext.PushClip(new RectangleGeometry(rect));
+        drawingContext.DrawRectangle(Brushes.Transparent, null, rect);
+        BitmapSource bitmap = this.mBitmap;
+        if(null != bitmap)
+        {
+          drawingContext.DrawImage(bitmap, rect);
+        }
+        drawingContext.Pop();
+      }
+      return;
+    }    
+
+    /// <summary>
+    /// In offscreen mode, five timer updates are requested so the bitmap catches up with the new
+    /// size.
+    /// </summary>
+    private void OnSizeChanged(object sender, SizeChangedEventArgs e)
+    {
+      if(this.mWindowState != WindowState.Minimized)
+      {
+        double shit_height = e.NewSize.Height;
+        double shit_width = e.NewSize.Width;
+
+        this.OnResize(shit_width, shit_height);
+      }
+
+      if(this.IsOffscreenMode)
+      {
+        OffscreenRender offscreenRender = this.mOffscreenRender;
+        if(null != offscreenRender)
+        {
+          offscreenRender.Invalidate(5);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Converts device-independent size to pixels, rounding half away from zero. Example: scale 1.5
+    /// and width 801 gives 1201.5, which becomes 1202.
+    /// </summary>
+    private void OnResize(double width, double height)
+    {
+      double scaleHeight = (this.mDpiScale.DpiScaleY * height);
+      int remoteCx;
+      int remoteCy;
+      if(0 < scaleHeight)
+        remoteCy = (int) (scaleHeight + 0.5f);
+      else
+        remoteCy = (int) (scaleHeight - 0.5f);
+
+      double scaleWidth = (this.mDpiScale.DpiScaleX * width);
+      if(0 < scaleWidth)
+        remoteCx = (int) (scaleWidth + 0.5);
+      else
+        remoteCx = (int) (scaleWidth - 0.5);
+
+      this.ResizeRemoteControl(remoteCx, remoteCy);
+    }
+
+    /// <summary>
+    /// The visual is invalidated only when the renderer hands out a different bitmap object.
+    /// </summary>
+    private void OnOffscreenBitmapChanged(object sender, EventArgs e)
+    {
+      RemoteHostWindow remoteHostWindow = this.mHostWnd;
+      if((null != remoteHostWindow) && remoteHostWindow.IsWindow())
+      {
+        OffscreenRender offscreenRender = this.mOffscreenRender;
+
+        if(null != offscreenRender)
+        {
+          var bitmap = offscreenRender.Bitmap;
+          if(bitmap != this.mBitmap)
+          {
+            this.mBitmap = bitmap;
+            this.InvalidateVisual();
+          }
+        }
+      }
+    }
+
+    protected override void Dispose([MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
+    {
+      if (disposing)
+      {
+        try
+        {
+          this.InternalDispose();
+        }
+        finally
+        {
+          base.Dispose(disposing);
+        }
+      }
+      else
+        base.Dispose(false);
+    }    
+  }
+}

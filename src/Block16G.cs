@@ -13,6 +13,26 @@ namespace EvteTo.Horizon.Client.SDK
     /// </summary>
     private unsafe Block16G* mPtr;
 
+    /// <summary>
+    /// Keeps a copy of the block, so the native object stays alive until Reset(0L).
+    /// </summary>
+    internal unsafe RunningApplicationHandle(Block16G* block)
+    {
+      this.mPtr = (Block16G*) Module1.CopyBlock16(block);
+    }
+
+    /// <summary>
+    /// Stores the block at the given address and releases the one held before.
+    /// </summary>
+    public unsafe void Reset(long block)
+    {
+      Block16G* previous = this.mPtr;
+      this.mPtr = (Block16G*) block;
+      if (previous != null)
+        Module1.ReleaseBlock16(previous);
+      GC.KeepAlive((object) this);
+    }
+
     private unsafe void m_Destructor()
     {
       this.Reset(0L);

@@ -12,6 +12,26 @@ namespace EvteTo.Horizon.Client.SDK
     /// </summary>
     private unsafe Block16J* mPtr;
 
+    /// <summary>
+    /// Keeps a copy of the block, so the native object stays alive until Reset(0L).
+    /// </summary>
+    internal unsafe StorageDriveHandle(Block16J* block)
+    {
+      this.mPtr = (Block16J*) Module1.CopyBlock16(block);
+    }
+
+    /// <summary>
+    /// Stores the block at the given address and releases the one held before.
+    /// </summary>
+    public unsafe void Reset(long block)
+    {
+      Block16J* previous = this.mPtr;
+      this.mPtr = (Block16J*) block;
+      if (previous != null)
+        Module1.ReleaseBlock16(previous);
+      GC.KeepAlive((object) this);
+    }
+
     private unsafe void m_Destructor()
     {
       this.Reset(0L);
@@ -65,6 +85,38 @@ namespace EvteTo.Horizon.Client.SDK
     private StorageEventCallback mEventCallback;
     private HorizonEventT<IHorizonStorageDrive> mConnected;
     private HorizonEventT<IHorizonStorageDrive> mDisconnected;
+
+    /// <summary>
+    /// Wraps a copy of the native block and registers for the device's Connected and
+    /// Disconnected.
+    /// </summary>
+    internal unsafe HorizonStorageDrive(Block16J* storageDrive)
+    {
+      this.mStorageDrive = new StorageDriveHandle(storageDrive);
+      this.mEventCallback = new StorageEventCallback(this.OnEventCallback);
+      this.mEventCallback.set_Token(new CallbackToken(Module1.AddEventCallback(this.mStorageDrive.op_MemberSelection(), this.mEventCallback.GetFunction(), null)));
+      GC.KeepAlive((object) this);
+    }
+
+    private unsafe int OnEventCallback(Block16J* storageDrive, HzEvent @event, void* arg, ulong argSize, void* clientData)
+    {
+      if (@event == HzEvent.Connected)
+        this.Connected.Raise(this);
+      else if (@event == HzEvent.Disconnected)
+        this.Disconnected.Raise(this);
+      return 0;
+    }
+
+    /// <summary>
+    /// Ends the registration; safe to repeat.
+    /// </summary>
+    private void Cleanup()
+    {
+      StorageEventCallback eventCallback = this.mEventCallback;
+      this.mEventCallback = null;
+      if (eventCallback != null)
+        eventCallback.Dispose();
+    }
 
     private void InternalDispose()
     {

@@ -141,6 +141,20 @@ namespace EvteTo.Horizon.Client.SDK
             return mPtr;
         }
         /// <summary>
+        /// Takes ownership of ptr and releases the block held before it, if any.
+        /// </summary>
+        public unsafe void Reset(NativeTypes.Block16B* ptr)
+        {
+            NativeTypes.Block16B* block = mPtr;
+            mPtr = ptr;
+            if (block != null)
+            {
+                Module1.ReleaseBlock16(block);
+            }
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
         /// Replaces the held block through Reset, so any previous block is handled by Reset before
         /// the new one is stored.
         /// </summary>
@@ -208,6 +222,49 @@ namespace EvteTo.Horizon.Client.SDK
         static HorizonClientUpdater()
         {
             mCurrent = new HorizonClientUpdater();
+        }
+
+        private HorizonClientUpdater()
+        {
+            mCdsUpdateMgr = new UpdateManagerHandle();
+        }
+
+        /// <summary>
+        /// Asks the update service about UpdateUrl with a new native manager; the answer arrives
+        /// as NewVersionDetected or NewVersionNotFound.
+        /// </summary>
+        public unsafe void CheckForUpdate()
+        {
+            if (mEventCallback != null)
+            {
+                ClearEventCallback();
+            }
+            mCdsUpdateMgr.op_Assign(Module1.EdsCreateUpdateManager(mUpdateUrl));
+            mEventCallback = new UpdaterCallbackHandle(OnEventCallback);
+            mEventCallback.Token = new CallbackToken(Module1.AddEventCallback(mCdsUpdateMgr.op_MemberSelection(), mEventCallback.GetFunction(), null));
+            Module1.EdsCheckForUpdate(mCdsUpdateMgr.op_MemberSelection());
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>
+        /// Reads the result of the update check from the native manager.
+        /// </summary>
+        private unsafe void OnConnected()
+        {
+            CdsNewVersion* version = Module1.EdsGetNewVersion(mCdsUpdateMgr.op_MemberSelection());
+            GC.KeepAlive(this);
+            if (version == null)
+            {
+                NewVersionNotFound.Raise(true);
+                return;
+            }
+            NewVersionDetected.Raise(new HorizonClientNewVersion(
+                new ManagedString(version->ProductName).UTF8(),
+                new ManagedString(version->MarketVersion).UTF8(),
+                new ManagedString(version->BuildVersion).UTF8(),
+                new ManagedString(version->BuildNumber).UTF8(),
+                new ManagedString(version->WhatIsNew).UTF8(),
+                new ManagedString(version->LearnMoreLink).UTF8()));
         }
 
         public unsafe void Exit()
@@ -433,6 +490,17 @@ namespace EvteTo.Horizon.Client.SDK
                     }
                 }
             }
+        }
+
+        public UpdaterCallbackHandle(HorizonClientUpdater.EventCallbackDelegate callback)
+        {
+            delegation = callback;
+            token = new CallbackToken();
+        }
+
+        private void ClearEventCallback()
+        {
+            delegation = null;
         }
 
         public unsafe void* GetFunction()

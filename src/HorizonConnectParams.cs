@@ -94,6 +94,17 @@ namespace EvteTo.Horizon.Client.SDK
             }
         }
 
+        public ClientCallbackHandle(HorizonClient.EventCallbackDelegate callback)
+        {
+            delegation = callback;
+            token = new CallbackToken();
+        }
+
+        private void ClearEventCallback()
+        {
+            delegation = null;
+        }
+
         public unsafe void* GetFunction()
         {
             // The native side keeps this pointer; the delegate field must outlive every native

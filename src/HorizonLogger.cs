@@ -21,6 +21,18 @@ namespace EvteTo.Horizon.Client.SDK
             return mCurrent;
         }
 
+        /// <summary>
+        /// Hands the native log lines to logger from now on; with null they are dropped.
+        /// </summary>
+        public unsafe void SetLogger(HorizonLoggerDelegate logger)
+        {
+            ClearCallback();
+            mLogger = logger;
+            mCallback = new LoggerCallbackHandle(OnLoggerCallback);
+            mCallback.Token = new CallbackToken(Module1.AddEventCallback(Module1.GetLoggerInstance(), mCallback.GetFunction(), null));
+            GC.KeepAlive(this);
+        }
+
         public unsafe void Exit()
         {
             // Releases the native logger, but does not clear the managed callback.
@@ -117,6 +129,17 @@ namespace EvteTo.Horizon.Client.SDK
                     }
                 }
             }
+        }
+
+        public LoggerCallbackHandle(HorizonLogger.LoggerDelegate callback)
+        {
+            delegation = callback;
+            token = new CallbackToken();
+        }
+
+        private void ClearEventCallback()
+        {
+            delegation = null;
         }
 
         public unsafe void* GetFunction()

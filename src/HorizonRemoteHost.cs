@@ -12,6 +12,11 @@ namespace EvteTo.Horizon.Client.SDK
   {
     private const int WM_SETFOCUS = 0x0007;
     private const int WM_MOUSEACTIVATE = 0x0021;
+    private const uint WS_CHILD = 0x40000000;
+    private const uint WS_VISIBLE = 0x10000000;
+    private const uint WS_CLIPCHILDREN = 0x02000000;
+    private const uint SWP_NOZORDER = 0x0004;
+    private const uint SWP_NOACTIVATE = 0x0010;
 
     private IHorizonSession mSession;
     private RemoteHostWindow mHostWnd;
@@ -48,6 +53,63 @@ namespace EvteTo.Horizon.Client.SDK
           base.Dispose(true);
         }
       }
+    }
+
+    [DllImport("user32.dll")]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    private static extern bool SetWindowPos(IntPtr hwnd, IntPtr insertAfter, int x, int y, int cx, int cy, uint flags);
+
+    /// <summary>
+    /// Makes the child window that hosts the session and has the session put its remote window
+    /// into it. False when either step fails.
+    /// </summary>
+    private bool Create(IntPtr hostWnd)
+    {
+      this.mHostWnd = NativeWindow.Create("HorizonRemoteHost", WS_CHILD | WS_VISIBLE | WS_CLIPCHILDREN, 0, 0, 0, 0, 0, hostWnd);
+      if((null == this.mHostWnd) || (null == this.mSession))
+      {
+        return false;
+      }
+
+      this.mRemoteWnd = this.mSession.AttachRemoteWindow(this.mHostWnd.Handle);
+      return IntPtr.Zero != this.mRemoteWnd;
+    }
+
+    /// <summary>
+    /// Sizes the remote window in device pixels; the host window is sized by HwndHost.
+    /// </summary>
+    private void ResizeRemoteControl(int width, int height)
+    {
+      if(OffscreenRender.IsWindow(this.mRemoteWnd))
+      {
+        SetWindowPos(this.mRemoteWnd, IntPtr.Zero, 0, 0, width, height, SWP_NOZORDER | SWP_NOACTIVATE);
+      }
+    }
+
+    /// <summary>
+    /// Takes the DPI scale of the new source and follows the state of its window.
+    /// </summary>
+    private void OnPresentationSourceChanged(object sender, SourceChangedEventArgs e)
+    {
+      Window oldWindow = (null != e.OldSource) ? e.OldSource.RootVisual as Window : null;
+      if(null != oldWindow)
+      {
+        oldWindow.StateChanged -= this.OnWindowStateChanged;
+      }
+
+      Window window = (null != e.NewSource) ? e.NewSource.RootVisual as Window : null;
+      if(null != window)
+      {
+        window.StateChanged += this.OnWindowStateChanged;
+        this.mWindowState = window.WindowState;
+      }
+
+      this.mDpiScale = VisualTreeHelper.GetDpi(this);
+    }
+
+    private void OnWindowStateChanged(object sender, EventArgs e)
+    {
+      this.mWindowState = ((Window) sender).WindowState;
     }
 
     /// <summary>

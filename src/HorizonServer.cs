@@ -143,6 +143,30 @@ namespace EvteTo.Horizon.Client.SDK
 		private HorizonEventT<HorizonLaunchRequest> mPartnerLaunchRequest;
 
 		/// <summary>
+		/// Creates the native server for the address and registers OnEventCallback with it.
+		/// </summary>
+		public unsafe HorizonServer(string address)
+		{
+			mServer = new NativeServer(address);
+			mEventCallback = new ServerCallbackHandle(OnEventCallback);
+			mEventCallback.Token = new CallbackToken(Module1.AddEventCallback(mServer.op_MemberSelection(), mEventCallback.GetFunction(), null));
+			GC.KeepAlive(this);
+		}
+
+		/// <summary>
+		/// Ends the registration of OnEventCallback, so no handler of this server runs after it.
+		/// </summary>
+		private void DisposeNative()
+		{
+			ServerCallbackHandle eventCallback = mEventCallback;
+			mEventCallback = null;
+			if (eventCallback != null)
+			{
+				eventCallback.Dispose();
+			}
+		}
+
+		/// <summary>
 		/// Managed disposal currently consists only of releasing native resources.
 		/// </summary>
 		private void DisposeManaged()

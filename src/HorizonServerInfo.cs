@@ -3,13 +3,19 @@ using System.Runtime.CompilerServices;
 namespace EvteTo.Horizon.Client.SDK
 {
     /// <summary>
-    /// Read-only view of one installation; fields are filled outside this class.
+    /// Read-only view of one installation, copied from the native data in the constructor.
     /// </summary>
     internal class HorizonInstallationInfo : IHorizonInstallationInfo
     {
         private bool mUpToDate;
         private string mId;
         private string mInstalledVersion;
+        public unsafe HorizonInstallationInfo(_CdkInstallationInfo* info)
+        {
+            mUpToDate = info->UpToDate != 0;
+            mId = new ManagedString(info->Id).UTF8();
+            mInstalledVersion = new ManagedString(info->InstalledVersion).UTF8();
+        }
         public virtual bool UpToDate
         {
             get { return mUpToDate; }

@@ -93,6 +93,97 @@ namespace EvteTo.Horizon.Client.SDK
     [return: MarshalAs(UnmanagedType.Bool)]
     internal static extern bool CloseHandle(IntPtr handle);
 
+    private const uint PAGE_READWRITE = 0x04;
+    private const uint PW_RENDERFULLCONTENT = 0x00000002;
+
+    [StructLayout(LayoutKind.Sequential)]
+    private struct RECT
+    {
+      public int Left;
+      public int Top;
+      public int Right;
+      public int Bottom;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    private struct BITMAPINFOHEADER
+    {
+      public int biSize;
+      public int biWidth;
+      public int biHeight;
+      public short biPlanes;
+      public short biBitCount;
+      public int biCompression;
+      public int biSizeImage;
+      public int biXPelsPerMeter;
+      public int biYPelsPerMeter;
+      public int biClrUsed;
+      public int biClrImportant;
+    }
+
+    [DllImport("user32.dll")]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    private static extern bool GetClientRect(IntPtr hwnd, out RECT rect);
+
+    [DllImport("user32.dll")]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    private static extern bool PrintWindow(IntPtr hwnd, IntPtr hdc, uint flags);
+
+    [DllImport("kernel32.dll", EntryPoint = "CreateFileMappingW")]
+    private static extern IntPtr CreateFileMapping(IntPtr file, IntPtr attributes, uint protect, uint maximumSizeHigh, uint maximumSizeLow, IntPtr name);
+
+    [DllImport("gdi32.dll")]
+    private static extern IntPtr CreateCompatibleDC(IntPtr hdc);
+
+    [DllImport("gdi32.dll")]
+    private static extern IntPtr CreateDIBSection(IntPtr hdc, ref BITMAPINFOHEADER info, uint usage, out IntPtr bits, IntPtr section, uint offset);
+
+    [DllImport("gdi32.dll")]
+    private static extern IntPtr SelectObject(IntPtr hdc, IntPtr handle);
+
+    /// <summary>
+    /// Captures the window into the section bitmap, made anew when the window's size changed. The
+    /// InteropBitmap shares the section's memory, so invalidating it shows the new pixels.
+    /// </summary>
+    private void UpdateBitmap()
+    {
+      RECT rect;
+      if(!OffscreenRender.IsWindow(this.mHwnd) || !OffscreenRender.GetClientRect(this.mHwnd, out rect))
+      {
+        return;
+      }
+
+      int width = rect.Right - rect.Left;
+      int height = rect.Bottom - rect.Top;
+      if(0 >= width || 0 >= height)
+      {
+        return;
+      }
+
+      if(width != this.mBitmapWidth || height != this.mBitmapHeight)
+      {
+        this.DestroyBitmap();
+        this.mStride = width * 4;
+        this.mSection = OffscreenRender.CreateFileMapping(new IntPtr(-1), IntPtr.Zero, PAGE_READWRITE, 0, (uint) (this.mStride * height), IntPtr.Zero);
+        this.mMemDC = OffscreenRender.CreateCompatibleDC(IntPtr.Zero);
+        BITMAPINFOHEADER info = new BITMAPINFOHEADER();
+        info.biSize = Marshal.SizeOf<BITMAPINFOHEADER>();
+        info.biWidth = width;
+        info.biHeight = -height;
+        info.biPlanes = 1;
+        info.biBitCount = 32;
+        this.mBitmap = OffscreenRender.CreateDIBSection(this.mMemDC, ref info, 0, out this.mBits, this.mSection, 0);
+        OffscreenRender.SelectObject(this.mMemDC, this.mBitmap);
+        this.mBitmapWidth = width;
+        this.mBitmapHeight = height;
+        this.mInteropBitmap = (InteropBitmap) Imaging.CreateBitmapSourceFromMemorySection(this.mSection, width, height, mPixelFormat, this.mStride, 0);
+      }
+
+      OffscreenRender.PrintWindow(this.mHwnd, this.mMemDC, PW_RENDERFULLCONTENT);
+      this.mInteropBitmap.Invalidate();
+      this.raise_BitmapChanged(this, EventArgs.Empty);
+    }
+
     private void InternalDispose()
     {
       this.mIsEnabled = false;

@@ -29,6 +29,17 @@ namespace EvteTo.Horizon.Client.SDK
             }
         }
 
+        public SessionCallbackHandle(HorizonSession.EventCallbackDelegate callback)
+        {
+            delegation = callback;
+            token = new CallbackToken();
+        }
+
+        private void ClearEventCallback()
+        {
+            delegation = null;
+        }
+
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             if (!disposing)

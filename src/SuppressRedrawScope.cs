@@ -28,6 +28,20 @@ namespace EvteTo.Horizon.Client.SDK
       }
     }
 
+    private const uint WM_SETREDRAW = 0x000B;
+
+    [DllImport("user32.dll", EntryPoint = "SendMessageW")]
+    private static extern IntPtr SendMessage(IntPtr hwnd, uint message, IntPtr wParam, IntPtr lParam);
+
+    /// <summary>
+    /// Turns the window's redraw off (true) or back on (false) and records which.
+    /// </summary>
+    private void SuppressRedraw([MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool suppress)
+    {
+      SendMessage(this.mHwnd, WM_SETREDRAW, suppress ? IntPtr.Zero : new IntPtr(1), IntPtr.Zero);
+      this.mSuppressedRedraw = suppress;
+    }
+
     /// <summary>
     /// Redraw is turned back on before the window and all its children are invalidated, so the
     /// painting skipped during the scope is done once.

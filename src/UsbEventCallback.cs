@@ -9,6 +9,17 @@ namespace EvteTo.Horizon.Client.SDK
     private HorizonUsbDevice.EventCallbackDelegate delegation;
     private readonly CallbackToken token;
 
+    public UsbEventCallback(HorizonUsbDevice.EventCallbackDelegate callback)
+    {
+      this.delegation = callback;
+      this.token = new CallbackToken();
+    }
+
+    private void Cleanup()
+    {
+      this.delegation = null;
+    }
+
     /// <summary>
     /// Hands out a new CallbackToken built from the stored one, which the caller then owns and
     /// disposes.

@@ -1,0 +1,4 @@
+namespace EvteTo.Horizon.Client.SDK
+{
+    public delegate void HorizonLoggerDelegate(string source, HorizonLogLevel level, string message);
+}

@@ -1,0 +1,6 @@
+namespace EvteTo.Horizon.Client.SDK
+{
+    public class HorizonParameters
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace EvteTo.Horizon.Client.SDK
+{
+    public interface IHorizonAuthentication
+    {
+        string UserName { get; }
+        string Domain { get; }
+    }
+}

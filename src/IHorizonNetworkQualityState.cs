@@ -1,0 +1,7 @@
+namespace EvteTo.Horizon.Client.SDK
+{
+    public interface IHorizonNetworkQualityState
+    {
+        HorizonParameters Parameters { get; }
+    }
+}

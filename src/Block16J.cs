@@ -21,14 +21,13 @@ namespace EvteTo.Horizon.Client.SDK
     }
 
     /// <summary>
-    /// Stores the block at the given address and releases the one held before.
+    /// Releases the block held, then stores the block at the given address.
     /// </summary>
     public unsafe void Reset(long block)
     {
-      Block16J* previous = this.mPtr;
+      if (this.mPtr != null)
+        Module1.ReleaseBlock16(this.mPtr);
       this.mPtr = (Block16J*) block;
-      if (previous != null)
-        Module1.ReleaseBlock16(previous);
       GC.KeepAlive((object) this);
     }
 

@@ -141,16 +141,15 @@ namespace EvteTo.Horizon.Client.SDK
             return mPtr;
         }
         /// <summary>
-        /// Takes ownership of ptr and releases the block held before it, if any.
+        /// Releases the block held, if any, then takes ownership of ptr.
         /// </summary>
         public unsafe void Reset(NativeTypes.Block16B* ptr)
         {
-            NativeTypes.Block16B* block = mPtr;
-            mPtr = ptr;
-            if (block != null)
+            if (mPtr != null)
             {
-                Module1.ReleaseBlock16(block);
+                Module1.ReleaseBlock16(mPtr);
             }
+            mPtr = ptr;
             GC.KeepAlive(this);
         }
 

@@ -166,7 +166,6 @@ namespace EvteTo.Horizon.Client.SDK.Tests
             Assert.False(server.UnlockSSO());
             Assert.Equal(new[] { "Locked", "Unlocking" }, events);
 
-            events.Clear();
             using IHorizonServer other = Servers.SignIn("user2@broker.test");
             List<string> otherEvents = Servers.Record(other);
             other.LockSSO();

@@ -302,26 +302,30 @@ block16 *CreateServer(const char *address)
     return new_block(&s->h);
 }
 
-bool IsAnonymousAuthenticated(server *s) { return s->logged_in && !s->user[0]; }
-bool IsSAMLAuthenticated(server *s) { return s->logged_in && flag(s, "saml"); }
-bool IsLoggedIn(server *s) { return s->logged_in; }
-bool HasPendingLaunches(server *s) { return s->pending; }
-bool IsLaunchingFailed(server *s) { return s->failed; }
-bool IsWs1Mode(server *s) { return flag(s, "ws1"); }
-bool IsTitanMode(server *s) { return flag(s, "titan"); }
-bool IsReauthAvailable(server *s) { return s->token[0] != 0; }
-bool IsShortcutsConfigured(server *s) { return s->shortcuts; }
-int GetCertificateState(server *s) { return s->cert; }
+/* The state getters, each logged at trace level. */
+#define GETTER(type, name, value) \
+    type name(server *s) { hzlog("server", LOG_TRACE, "%s %s", #name, s->address); return (value); }
 
-const char *GetSignedInUser(server *s)
+static char *signed_in_user(server *s)
 {
     static char user[260];
     snprintf(user, sizeof user, "%s@%s", s->user, s->host);
-    return s->logged_in ? user : NULL;
+    return user;
 }
 
-const char *GetSignedInUserName(server *s) { return s->logged_in ? s->user : NULL; }
-const char *GetRefreshToken(server *s) { return s->token[0] ? s->token : NULL; }
+GETTER(bool, IsAnonymousAuthenticated, s->logged_in && !s->user[0])
+GETTER(bool, IsSAMLAuthenticated, s->logged_in && flag(s, "saml"))
+GETTER(bool, IsLoggedIn, s->logged_in)
+GETTER(bool, HasPendingLaunches, s->pending)
+GETTER(bool, IsLaunchingFailed, s->failed)
+GETTER(bool, IsWs1Mode, flag(s, "ws1"))
+GETTER(bool, IsTitanMode, flag(s, "titan"))
+GETTER(bool, IsReauthAvailable, s->token[0] != 0)
+GETTER(bool, IsShortcutsConfigured, s->shortcuts)
+GETTER(int, GetCertificateState, s->cert)
+GETTER(const char *, GetSignedInUser, s->logged_in ? signed_in_user(s) : NULL)
+GETTER(const char *, GetSignedInUserName, s->logged_in ? s->user : NULL)
+GETTER(const char *, GetRefreshToken, s->token[0] ? s->token : NULL)
 
 bool Connect(server *s)
 {

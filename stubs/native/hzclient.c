@@ -60,7 +60,7 @@ typedef void (*log_fn)(const char *source, int level, const char *message);
 
 typedef struct device { obj h; const char *kind; char *name; int state; } device;
 typedef struct server server;
-typedef struct session { obj h; server *srv; block16 usb[MAX_ITEMS + 1], drives[MAX_ITEMS + 1]; bool ended; } session;
+typedef struct session { obj h; server *srv; block16 usb[MAX_ITEMS], drives[MAX_ITEMS]; bool ended; } session;
 struct server {
     obj h; server *next; char *address; char user[128], host[128], item[128], token[300];
     bool connected, authenticating, logged_in, pending, failed, locked, unlocking, shortcuts;
@@ -498,15 +498,13 @@ bool Disconnect(server *s, bool fullyLogout)
 
 /* ---- session and its devices ---- */
 
-block16 *GetSessionUsbDevice(session *x, int index)
+static block16 *nth_device(block16 *devices, int index)
 {
-    return index >= 0 && index < MAX_ITEMS && x->usb[index].object ? &x->usb[index] : NULL;
+    return index >= 0 && index < MAX_ITEMS && devices[index].object ? &devices[index] : NULL;
 }
 
-block16 *GetSessionStorageDrive(session *x, int index)
-{
-    return index >= 0 && index < MAX_ITEMS && x->drives[index].object ? &x->drives[index] : NULL;
-}
+block16 *GetSessionUsbDevice(session *x, int index) { return nth_device(x->usb, index); }
+block16 *GetSessionStorageDrive(session *x, int index) { return nth_device(x->drives, index); }
 
 void DisconnectSession(session *x)
 {

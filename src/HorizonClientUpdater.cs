@@ -234,10 +234,7 @@ namespace EvteTo.Horizon.Client.SDK
         /// </summary>
         public unsafe void CheckForUpdate()
         {
-            if (mEventCallback != null)
-            {
-                ClearEventCallback();
-            }
+            ClearEventCallback();
             mCdsUpdateMgr.op_Assign(Module1.EdsCreateUpdateManager(mUpdateUrl));
             mEventCallback = new UpdaterCallbackHandle(OnEventCallback);
             mEventCallback.Token = new CallbackToken(Module1.AddEventCallback(mCdsUpdateMgr.op_MemberSelection(), mEventCallback.GetFunction(), null));
@@ -326,9 +323,8 @@ namespace EvteTo.Horizon.Client.SDK
         }
         private unsafe void ClearEventCallback()
         {
-            // Asks the handle for its function pointer before checking it for null, so a null
-            // callback field throws here rather than being skipped.
-            if (mEventCallback.GetFunction() != null)
+            // The null check comes first, so an updater with no callback handle is left as it is.
+            if (mEventCallback != null && mEventCallback.GetFunction() != null)
             {
                 UpdaterCallbackHandle callbackHandle = mEventCallback;
 
@@ -438,11 +434,12 @@ namespace EvteTo.Horizon.Client.SDK
             {
                 try
                 {
+                    ClearEventCallback();
                 }
                 finally
                 {
-                    // Runs in finally so the native manager is released even if an earlier cleanup
-                    // step throws.
+                    // Runs in finally so the native manager is released even if clearing the
+                    // callback throws.
                     mCdsUpdateMgr.Dispose();
                 }
             }

@@ -119,5 +119,14 @@ namespace EvteTo.Horizon.Client.SDK.Tests
 
             Assert.Empty(mEvents);
         }
+
+        [Fact]
+        public void DisposingTwiceSkipsTheClearedCallback()
+        {
+            Check(mManifest);
+            mUpdater.Dispose();
+
+            Assert.Null(Record.Exception(() => mUpdater.Dispose()));
+        }
     }
 }

@@ -89,6 +89,10 @@ namespace EvteTo.Horizon.Client.SDK
     [return: MarshalAs(UnmanagedType.Bool)]
     internal static extern bool DeleteObject(IntPtr handle);
 
+    [DllImport("gdi32.dll")]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    internal static extern bool DeleteDC(IntPtr hdc);
+
     [DllImport("kernel32.dll")]
     [return: MarshalAs(UnmanagedType.Bool)]
     internal static extern bool CloseHandle(IntPtr handle);
@@ -173,13 +177,15 @@ namespace EvteTo.Horizon.Client.SDK
         info.biPlanes = 1;
         info.biBitCount = 32;
         this.mBitmap = OffscreenRender.CreateDIBSection(this.mMemDC, ref info, 0, out this.mBits, this.mSection, 0);
-        OffscreenRender.SelectObject(this.mMemDC, this.mBitmap);
         this.mBitmapWidth = width;
         this.mBitmapHeight = height;
         this.mInteropBitmap = (InteropBitmap) Imaging.CreateBitmapSourceFromMemorySection(this.mSection, width, height, mPixelFormat, this.mStride, 0);
       }
 
+      // Selected only while printing: DeleteObject fails on a bitmap still selected into a DC.
+      IntPtr previous = OffscreenRender.SelectObject(this.mMemDC, this.mBitmap);
       OffscreenRender.PrintWindow(this.mHwnd, this.mMemDC, PW_RENDERFULLCONTENT);
+      OffscreenRender.SelectObject(this.mMemDC, previous);
       this.mInteropBitmap.Invalidate();
       this.raise_BitmapChanged(this, EventArgs.Empty);
     }
@@ -267,7 +273,7 @@ namespace EvteTo.Horizon.Client.SDK
       IntPtr memDC = this.mMemDC;
       if(IntPtr.Zero != memDC)
       {
-        OffscreenRender.DeleteObject(memDC);
+        OffscreenRender.DeleteDC(memDC);
         this.mMemDC = IntPtr.Zero;
       }
 

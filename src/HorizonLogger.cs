@@ -67,12 +67,12 @@ namespace EvteTo.Horizon.Client.SDK
 
         private unsafe void OnLoggerCallback(sbyte* source, HzLogLevel level, sbyte* message)
         {
+            // Copied into a local so a concurrent change of mLogger cannot swap the delegate
+            // between the check and the call.
+            HorizonLoggerDelegate logger = mLogger;
             // With no managed logger set, native log lines are dropped.
-            if (mLogger != null)
+            if (logger != null)
             {
-                // Copied into a local so a concurrent change of mLogger cannot swap the delegate
-                // between the check and the call.
-                HorizonLoggerDelegate logger = mLogger;
                 // Both native strings are read as UTF-8.
                 string messageText = new ManagedString(message).UTF8();
                 string sourceText = new ManagedString(source).UTF8();

@@ -922,6 +922,7 @@ namespace EvteTo.Horizon.Client.SDK
 		public virtual unsafe void CancelUnlockSSO()
 		{
 			NativeApi.CancelUnlockSSO(mServer.op_MemberSelection());
+			GC.KeepAlive(this);
 		}
 
 		public virtual unsafe void RefreshLaunchItemList()

@@ -106,20 +106,20 @@ namespace EvteTo.Horizon.Client.SDK
 {
     public sealed partial class UpdateManagerHandle : IDisposable
     {
-        private unsafe NativeTypes.Block16B* mPtr;
+        private unsafe NativeTypes.UpdateManagerBlock* mPtr;
         /// <summary>
         /// Starts empty, so IsNull is true until a native block is assigned.
         /// </summary>
         public unsafe UpdateManagerHandle()
          : base()
         {
-            mPtr = default(NativeTypes.Block16B*);
+            mPtr = default(NativeTypes.UpdateManagerBlock*);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool IsNull()
         {
-            NativeTypes.Block16B* block = mPtr;
+            NativeTypes.UpdateManagerBlock* block = mPtr;
             // Empty when either the block pointer is null or the first eight bytes of the block,
             // which hold the manager pointer, are zero.
             bool isNull = block == null || *(long*)block == 0L;
@@ -136,14 +136,14 @@ namespace EvteTo.Horizon.Client.SDK
             GC.KeepAlive(this);
             return manager;
         }
-        public unsafe NativeTypes.Block16B* Get()
+        public unsafe NativeTypes.UpdateManagerBlock* Get()
         {
             return mPtr;
         }
         /// <summary>
         /// Releases the block held, if any, then takes ownership of ptr.
         /// </summary>
-        public unsafe void Reset(NativeTypes.Block16B* ptr)
+        public unsafe void Reset(NativeTypes.UpdateManagerBlock* ptr)
         {
             if (mPtr != null)
             {
@@ -157,7 +157,7 @@ namespace EvteTo.Horizon.Client.SDK
         /// Replaces the held block through Reset, so any previous block is handled by Reset before
         /// the new one is stored.
         /// </summary>
-        public unsafe UpdateManagerHandle op_Assign(NativeTypes.Block16B* ptr)
+        public unsafe UpdateManagerHandle op_Assign(NativeTypes.UpdateManagerBlock* ptr)
         {
             Reset(ptr);
             return this;
@@ -171,11 +171,11 @@ namespace EvteTo.Horizon.Client.SDK
         {
             if (disposing)
             {
-                Reset(default(NativeTypes.Block16B*));
+                Reset(default(NativeTypes.UpdateManagerBlock*));
             }
             else
             {
-                Reset(default(NativeTypes.Block16B*));
+                Reset(default(NativeTypes.UpdateManagerBlock*));
             }
         }
 
@@ -211,7 +211,7 @@ namespace EvteTo.Horizon.Client.SDK
         /// Cdecl must match the calling convention the native core uses to invoke the callback.
         /// </summary>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        public unsafe delegate int EventCallbackDelegate(NativeTypes.Block16B* updateMgr, HzCdsEvent @event, void* args, ulong argSize, void* clientData);
+        public unsafe delegate int EventCallbackDelegate(NativeTypes.UpdateManagerBlock* updateMgr, HzCdsEvent @event, void* args, ulong argSize, void* clientData);
 
         public static HorizonClientUpdater Current()
         {
@@ -267,7 +267,7 @@ namespace EvteTo.Horizon.Client.SDK
         {
             // Drops the native manager; after this, Download, Install and Abort do nothing,
             // because IsNull is true.
-            mCdsUpdateMgr.Reset(default(NativeTypes.Block16B*));
+            mCdsUpdateMgr.Reset(default(NativeTypes.UpdateManagerBlock*));
         }
         public unsafe void Download()
         {
@@ -340,7 +340,7 @@ namespace EvteTo.Horizon.Client.SDK
         /// Runs on whatever thread the native core calls from, so subscribers are raised on that
         /// thread.
         /// </summary>
-        private unsafe int OnEventCallback(NativeTypes.Block16B* updateMgr, HzCdsEvent @event, void* args, ulong argSize, void* clientData)
+        private unsafe int OnEventCallback(NativeTypes.UpdateManagerBlock* updateMgr, HzCdsEvent @event, void* args, ulong argSize, void* clientData)
         {
             switch (@event)
             {

@@ -10,7 +10,7 @@ namespace EvteTo.Horizon.Client.SDK
     {
         private readonly string mName;
 
-        public unsafe HorizonEntitlement(Block16F* entitlement)
+        public unsafe HorizonEntitlement(EntitlementBlock* entitlement)
         {
             mName = new ManagedString((*(Entitlement**)entitlement)->Name).UTF8();
         }

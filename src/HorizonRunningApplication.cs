@@ -11,14 +11,14 @@ namespace EvteTo.Horizon.Client.SDK
     /// The first 8 bytes of the block hold the RunningApplication pointer read by
     /// op_MemberSelection.
     /// </summary>
-    private unsafe Block16G* mPtr;
+    private unsafe RunningApplicationBlock* mPtr;
 
     /// <summary>
     /// Keeps a copy of the block, so the native object stays alive until Reset(0L).
     /// </summary>
-    internal unsafe RunningApplicationHandle(Block16G* block)
+    internal unsafe RunningApplicationHandle(RunningApplicationBlock* block)
     {
-      this.mPtr = (Block16G*) Module1.CopyBlock16(block);
+      this.mPtr = (RunningApplicationBlock*) Module1.CopyBlock16(block);
     }
 
     /// <summary>
@@ -28,7 +28,7 @@ namespace EvteTo.Horizon.Client.SDK
     {
       if (this.mPtr != null)
         Module1.ReleaseBlock16(this.mPtr);
-      this.mPtr = (Block16G*) block;
+      this.mPtr = (RunningApplicationBlock*) block;
       GC.KeepAlive((object) this);
     }
 
@@ -53,7 +53,7 @@ namespace EvteTo.Horizon.Client.SDK
       return (RunningApplication*) num;
     }
 
-    public unsafe Block16G* Get()
+    public unsafe RunningApplicationBlock* Get()
     {
       return this.mPtr;
     }

@@ -15,7 +15,7 @@ namespace EvteTo.Horizon.Client.SDK
 		/// code for as long as native code may call it.
 		/// </summary>
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-		public unsafe delegate int EventCallbackDelegate(Block16H* server, HzEvent @event, void* arg, ulong argSize, void* clientData);
+		public unsafe delegate int EventCallbackDelegate(ServerBlock* server, HzEvent @event, void* arg, ulong argSize, void* clientData);
 
 		/// <summary>
 		/// Native server object. Every call into NativeApi goes through its op_MemberSelection
@@ -981,7 +981,7 @@ namespace EvteTo.Horizon.Client.SDK
 		/// and cases with only a break, are ignored. The method always returns 0, whatever the
 		/// event.
 		/// </summary>
-		private unsafe int OnEventCallback(Block16H* server, HzEvent @event, void* args, ulong argSize, void* clientData)
+		private unsafe int OnEventCallback(ServerBlock* server, HzEvent @event, void* args, ulong argSize, void* clientData)
 		{
 			switch (@event)
 			{
@@ -1038,9 +1038,9 @@ namespace EvteTo.Horizon.Client.SDK
 				GetAuthStatusDone.Raise(this);
 				break;
 			case HzEvent.Launching:
-				// args is read as a Block16F pointer for this event and wrapped as the entitlement
+				// args is read as an EntitlementBlock pointer for this event and wrapped as the entitlement
 				// being launched.
-				Launching.Raise(new HorizonEntitlement((Block16F*)args));
+				Launching.Raise(new HorizonEntitlement((EntitlementBlock*)args));
 				break;
 			case HzEvent.LaunchFailed:
 				LaunchFailed.Raise(new ManagedString((sbyte*)args).UTF8());
@@ -1060,8 +1060,8 @@ namespace EvteTo.Horizon.Client.SDK
 			case HzEvent.Disconnected:
 				break;
 			case HzEvent.SessionCreated:
-				// SessionCreated and SessionEnded both read args as a Block16I pointer.
-				SessionCreated.Raise(new HorizonSession((Block16I*)args));
+				// SessionCreated and SessionEnded both read args as a SessionBlock pointer.
+				SessionCreated.Raise(new HorizonSession((SessionBlock*)args));
 				break;
 			case HzEvent.SessionDisconnected:
 				break;
@@ -1088,7 +1088,7 @@ namespace EvteTo.Horizon.Client.SDK
 				SessionTrueSSOUnlock.Raise(new HorizonSessionTrueSSOUnlock((HzSessionTrueSSOUnlock*)args));
 				break;
 			case HzEvent.SessionEnded:
-				SessionEnded.Raise(new HorizonSession((Block16I*)args));
+				SessionEnded.Raise(new HorizonSession((SessionBlock*)args));
 				break;
 			case HzEvent.BrokerSessionTimeoutWarning:
 				BrokerSessionTimeoutWarning.Raise(new HorizonBrokerSessionTimeoutWarning((HzBrokerSessionTimeoutWarning*)args));

@@ -13,15 +13,15 @@ namespace EvteTo.Horizon.Client.SDK
     internal class HorizonSession : IHorizonSession
     {
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        public unsafe delegate int EventCallbackDelegate(Block16I* session, HzEvent @event, void* arg, ulong argSize, void* clientData);
+        public unsafe delegate int EventCallbackDelegate(SessionBlock* session, HzEvent @event, void* arg, ulong argSize, void* clientData);
 
-        private unsafe Block16I* mSession;
+        private unsafe SessionBlock* mSession;
         private List<IHorizonUsbDevice> mUsbDevices;
         private List<IHorizonStorageDrive> mStorageDrives;
 
-        public unsafe HorizonSession(Block16I* session)
+        public unsafe HorizonSession(SessionBlock* session)
         {
-            mSession = (Block16I*)Module1.CopyBlock16(session);
+            mSession = (SessionBlock*)Module1.CopyBlock16(session);
             GC.KeepAlive(this);
         }
 
@@ -40,7 +40,7 @@ namespace EvteTo.Horizon.Client.SDK
                 if (mUsbDevices == null)
                 {
                     mUsbDevices = new List<IHorizonUsbDevice>();
-                    Block16K* device;
+                    UsbDeviceBlock* device;
                     while ((device = Module1.GetSessionUsbDevice(NativeSession, mUsbDevices.Count)) != null)
                     {
                         mUsbDevices.Add(new HorizonUsbDevice(device));
@@ -58,7 +58,7 @@ namespace EvteTo.Horizon.Client.SDK
                 if (mStorageDrives == null)
                 {
                     mStorageDrives = new List<IHorizonStorageDrive>();
-                    Block16J* drive;
+                    StorageDriveBlock* drive;
                     while ((drive = Module1.GetSessionStorageDrive(NativeSession, mStorageDrives.Count)) != null)
                     {
                         mStorageDrives.Add(new HorizonStorageDrive(drive));
@@ -86,7 +86,7 @@ namespace EvteTo.Horizon.Client.SDK
         {
             DisposeAll(mUsbDevices);
             DisposeAll(mStorageDrives);
-            Block16I* session = mSession;
+            SessionBlock* session = mSession;
             mSession = null;
             if (session != null)
             {

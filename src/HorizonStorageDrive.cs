@@ -10,14 +10,14 @@ namespace EvteTo.Horizon.Client.SDK
     /// <summary>
     /// The first 8 bytes of the block hold the StorageDrive pointer.
     /// </summary>
-    private unsafe Block16J* mPtr;
+    private unsafe StorageDriveBlock* mPtr;
 
     /// <summary>
     /// Keeps a copy of the block, so the native object stays alive until Reset(0L).
     /// </summary>
-    internal unsafe StorageDriveHandle(Block16J* block)
+    internal unsafe StorageDriveHandle(StorageDriveBlock* block)
     {
-      this.mPtr = (Block16J*) Module1.CopyBlock16(block);
+      this.mPtr = (StorageDriveBlock*) Module1.CopyBlock16(block);
     }
 
     /// <summary>
@@ -27,7 +27,7 @@ namespace EvteTo.Horizon.Client.SDK
     {
       if (this.mPtr != null)
         Module1.ReleaseBlock16(this.mPtr);
-      this.mPtr = (Block16J*) block;
+      this.mPtr = (StorageDriveBlock*) block;
       GC.KeepAlive((object) this);
     }
 
@@ -69,7 +69,7 @@ namespace EvteTo.Horizon.Client.SDK
       return (StorageDrive*) num;
     }
 
-    public unsafe Block16J* Get()
+    public unsafe StorageDriveBlock* Get()
     {
       return this.mPtr;
     }
@@ -89,7 +89,7 @@ namespace EvteTo.Horizon.Client.SDK
     /// Wraps a copy of the native block and registers for the device's Connected and
     /// Disconnected.
     /// </summary>
-    internal unsafe HorizonStorageDrive(Block16J* storageDrive)
+    internal unsafe HorizonStorageDrive(StorageDriveBlock* storageDrive)
     {
       this.mStorageDrive = new StorageDriveHandle(storageDrive);
       this.mEventCallback = new StorageEventCallback(this.OnEventCallback);
@@ -97,7 +97,7 @@ namespace EvteTo.Horizon.Client.SDK
       GC.KeepAlive((object) this);
     }
 
-    private unsafe int OnEventCallback(Block16J* storageDrive, HzEvent @event, void* arg, ulong argSize, void* clientData)
+    private unsafe int OnEventCallback(StorageDriveBlock* storageDrive, HzEvent @event, void* arg, ulong argSize, void* clientData)
     {
       if (@event == HzEvent.Connected)
         this.Connected.Raise(this);
@@ -210,6 +210,6 @@ namespace EvteTo.Horizon.Client.SDK
     /// Cdecl must match the native caller. The parameters are raw pointers with no marshalling.
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    public unsafe delegate int EventCallbackDelegate(Block16J* storageDrive, HzEvent @event, void* arg, ulong argSize, void* clientData);
+    public unsafe delegate int EventCallbackDelegate(StorageDriveBlock* storageDrive, HzEvent @event, void* arg, ulong argSize, void* clientData);
   }
 }

@@ -10,14 +10,14 @@ namespace EvteTo.Horizon.Client.SDK
     /// <summary>
     /// The first 8 bytes of the block hold the UsbDevice pointer.
     /// </summary>
-    private unsafe Block16K* mPtr;
+    private unsafe UsbDeviceBlock* mPtr;
 
     /// <summary>
     /// Keeps a copy of the block, so the native object stays alive until Reset(0L).
     /// </summary>
-    internal unsafe UsbDeviceHandle(Block16K* block)
+    internal unsafe UsbDeviceHandle(UsbDeviceBlock* block)
     {
-      this.mPtr = (Block16K*) Module1.CopyBlock16(block);
+      this.mPtr = (UsbDeviceBlock*) Module1.CopyBlock16(block);
     }
 
     /// <summary>
@@ -27,7 +27,7 @@ namespace EvteTo.Horizon.Client.SDK
     {
       if (this.mPtr != null)
         Module1.ReleaseBlock16(this.mPtr);
-      this.mPtr = (Block16K*) block;
+      this.mPtr = (UsbDeviceBlock*) block;
       GC.KeepAlive((object) this);
     }
 
@@ -69,7 +69,7 @@ namespace EvteTo.Horizon.Client.SDK
       return (UsbDevice*) num;
     }
 
-    public unsafe Block16K* Get()
+    public unsafe UsbDeviceBlock* Get()
     {
       return this.mPtr;
     }
@@ -89,7 +89,7 @@ namespace EvteTo.Horizon.Client.SDK
     /// Wraps a copy of the native block and registers for the device's Connected and
     /// Disconnected.
     /// </summary>
-    internal unsafe HorizonUsbDevice(Block16K* usbDevice)
+    internal unsafe HorizonUsbDevice(UsbDeviceBlock* usbDevice)
     {
       this.mUsbDevice = new UsbDeviceHandle(usbDevice);
       this.mEventCallback = new UsbEventCallback(this.OnEventCallback);
@@ -97,7 +97,7 @@ namespace EvteTo.Horizon.Client.SDK
       GC.KeepAlive((object) this);
     }
 
-    private unsafe int OnEventCallback(Block16K* usbDevice, HzEvent @event, void* arg, ulong argSize, void* clientData)
+    private unsafe int OnEventCallback(UsbDeviceBlock* usbDevice, HzEvent @event, void* arg, ulong argSize, void* clientData)
     {
       if (@event == HzEvent.Connected)
         this.Connected.Raise(this);
@@ -210,6 +210,6 @@ namespace EvteTo.Horizon.Client.SDK
     /// Cdecl must match the native caller. The parameters are raw pointers with no marshalling.
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    public unsafe delegate int EventCallbackDelegate(Block16K* usbDevice, HzEvent @event, void* arg, ulong argSize, void* clientData);
+    public unsafe delegate int EventCallbackDelegate(UsbDeviceBlock* usbDevice, HzEvent @event, void* arg, ulong argSize, void* clientData);
   }
 }

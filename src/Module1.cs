@@ -59,7 +59,7 @@ internal static unsafe class Module1
     internal static extern void RemoveEventCallback(void* registration);
 
     [DllImport(Core)]
-    internal static extern Block16B* EdsCreateUpdateManager([MarshalAs(UnmanagedType.LPUTF8Str)] string updateUrl);
+    internal static extern UpdateManagerBlock* EdsCreateUpdateManager([MarshalAs(UnmanagedType.LPUTF8Str)] string updateUrl);
 
     [DllImport(Core)]
     internal static extern void EdsCheckForUpdate(CdsUpdateMgr* updateMgr);
@@ -89,10 +89,10 @@ internal static unsafe class Module1
     /// The session's device at index, or null past the last one; the block stays the session's.
     /// </summary>
     [DllImport(Core)]
-    internal static extern Block16K* GetSessionUsbDevice(Session* session, int index);
+    internal static extern UsbDeviceBlock* GetSessionUsbDevice(Session* session, int index);
 
     [DllImport(Core)]
-    internal static extern Block16J* GetSessionStorageDrive(Session* session, int index);
+    internal static extern StorageDriveBlock* GetSessionStorageDrive(Session* session, int index);
 
     [DllImport(Core)]
     internal static extern void DisconnectSession(Session* session);

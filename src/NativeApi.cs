@@ -16,7 +16,7 @@ namespace EvteTo.Horizon.Client.SDK
         /// Module1.ReleaseBlock16.
         /// </summary>
         [DllImport(Core)]
-        internal static extern Block16H* CreateServer([MarshalAs(UnmanagedType.LPUTF8Str)] string address);
+        internal static extern ServerBlock* CreateServer([MarshalAs(UnmanagedType.LPUTF8Str)] string address);
 
         [DllImport(Core)]
         [return: MarshalAs(UnmanagedType.U1)]

@@ -9,7 +9,7 @@ namespace EvteTo.Horizon.Client.SDK
     /// </summary>
     internal sealed class NativeServer : IDisposable
     {
-        private unsafe Block16H* mPtr;
+        private unsafe ServerBlock* mPtr;
 
         public unsafe NativeServer(string address)
         {
@@ -26,7 +26,7 @@ namespace EvteTo.Horizon.Client.SDK
 
         public unsafe void Dispose()
         {
-            Block16H* block = mPtr;
+            ServerBlock* block = mPtr;
             mPtr = null;
             if (block != null)
             {

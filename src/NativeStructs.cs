@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace evteto.horizon.client.@internal
 {
     /// <summary>
-    /// Native objects that the Block16 blocks point at; managed code only passes them back.
+    /// Native objects that the 16-byte blocks point at; managed code only passes them back.
     /// </summary>
     public struct Server
     {

@@ -11,49 +11,49 @@ namespace NativeTypes
     [StructLayout(LayoutKind.Sequential, Size = 16)]
     [UnsafeValueType]
     [NativeCppClass]
-    public struct Block16B
+    public struct UpdateManagerBlock
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 16)]
     [UnsafeValueType]
     [NativeCppClass]
-    public struct Block16F
+    public struct EntitlementBlock
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 16)]
     [UnsafeValueType]
     [NativeCppClass]
-    public struct Block16G
+    public struct RunningApplicationBlock
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 16)]
     [UnsafeValueType]
     [NativeCppClass]
-    public struct Block16H
+    public struct ServerBlock
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 16)]
     [UnsafeValueType]
     [NativeCppClass]
-    public struct Block16I
+    public struct SessionBlock
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 16)]
     [UnsafeValueType]
     [NativeCppClass]
-    public struct Block16J
+    public struct StorageDriveBlock
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 16)]
     [UnsafeValueType]
     [NativeCppClass]
-    public struct Block16K
+    public struct UsbDeviceBlock
     {
     }
 

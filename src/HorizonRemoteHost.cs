@@ -167,11 +167,9 @@ namespace EvteTo.Horizon.Client.SDK
     /// </summary>
     protected override void DestroyWindowCore(HandleRef hwnd)
     {
-      IntPtr ptrRef;
-      ptrRef = hwnd.Handle;
-      if(OffscreenRender.IsWindow(ptrRef))
+      if(OffscreenRender.IsWindow(hwnd.Handle))
       {
-        OffscreenRender.DestroyWindow(ptrRef);
+        OffscreenRender.DestroyWindow(hwnd.Handle);
       }
     }
 
@@ -251,10 +249,7 @@ namespace EvteTo.Horizon.Client.SDK
     {
       if(this.mWindowState != WindowState.Minimized)
       {
-        double shit_height = e.NewSize.Height;
-        double shit_width = e.NewSize.Width;
-
-        this.OnResize(shit_width, shit_height);
+        this.OnResize(e.NewSize.Width, e.NewSize.Height);
       }
 
       if(this.IsOffscreenMode)

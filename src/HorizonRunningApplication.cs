@@ -48,9 +48,9 @@ namespace EvteTo.Horizon.Client.SDK
     /// </summary>
     public unsafe RunningApplication* op_MemberSelection()
     {
-      long num = *(long*) this.mPtr;
+      long pointer = *(long*) this.mPtr;
       GC.KeepAlive((object) this);
-      return (RunningApplication*) num;
+      return (RunningApplication*) pointer;
     }
 
     public unsafe RunningApplicationBlock* Get()

@@ -64,9 +64,9 @@ namespace EvteTo.Horizon.Client.SDK
     /// </summary>
     public unsafe StorageDrive* op_MemberSelection()
     {
-      long num = *(long*) this.mPtr;
+      long pointer = *(long*) this.mPtr;
       GC.KeepAlive((object) this);
-      return (StorageDrive*) num;
+      return (StorageDrive*) pointer;
     }
 
     public unsafe StorageDriveBlock* Get()

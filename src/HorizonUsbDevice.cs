@@ -64,9 +64,9 @@ namespace EvteTo.Horizon.Client.SDK
     /// </summary>
     public unsafe UsbDevice* op_MemberSelection()
     {
-      long num = *(long*) this.mPtr;
+      long pointer = *(long*) this.mPtr;
       GC.KeepAlive((object) this);
-      return (UsbDevice*) num;
+      return (UsbDevice*) pointer;
     }
 
     public unsafe UsbDeviceBlock* Get()

@@ -33,7 +33,7 @@ namespace EvteTo.Horizon.Client.SDK
     private InteropBitmap mInteropBitmap;
     private bool mIsEnabled;
 
-    private TimeSpan mRederingPeriod;
+    private TimeSpan mRenderingPeriod;
     private DispatcherTimer mRenderingTimer;
     private int mPeriodTimes;
     
@@ -52,7 +52,7 @@ namespace EvteTo.Horizon.Client.SDK
       this.mAlpha = 255;
 
       // Default tick of one second. Each tick uses up one pending update from Invalidate.
-      mRederingPeriod = TimeSpan.FromMilliseconds(1000);
+      mRenderingPeriod = TimeSpan.FromMilliseconds(1000);
 
       int exStyle = OffscreenRender.GetWindowLong(this.mHwnd, GWL_EXSTYLE);
       int newExStyle = exStyle | WS_EX_LAYERED;
@@ -187,7 +187,7 @@ namespace EvteTo.Horizon.Client.SDK
       OffscreenRender.PrintWindow(this.mHwnd, this.mMemDC, PW_RENDERFULLCONTENT);
       OffscreenRender.SelectObject(this.mMemDC, previous);
       this.mInteropBitmap.Invalidate();
-      this.raise_BitmapChanged(this, EventArgs.Empty);
+      this.OnBitmapChanged(this, EventArgs.Empty);
     }
 
     private void InternalDispose()
@@ -210,17 +210,17 @@ namespace EvteTo.Horizon.Client.SDK
     /// <summary>
     /// A new period takes effect on a running timer at once. Without a timer it is only stored.
     /// </summary>
-    public TimeSpan RederingPeriod
+    public TimeSpan RenderingPeriod
     {
-      get {return this.mRederingPeriod;}
+      get {return this.mRenderingPeriod;}
       set 
       {
-        this.mRederingPeriod = value;
+        this.mRenderingPeriod = value;
         
         DispatcherTimer renderingTimer = this.mRenderingTimer;
         if(null != renderingTimer)
         {
-          renderingTimer.Interval = this.mRederingPeriod;
+          renderingTimer.Interval = this.mRenderingPeriod;
         }
       }
     }
@@ -325,11 +325,11 @@ namespace EvteTo.Horizon.Client.SDK
     /// The handler is copied to a local so an unsubscribe between the check and the call cannot
     /// leave a null to invoke.
     /// </summary>
-    protected void raise_BitmapChanged(object value0, EventArgs value1)
+    protected void OnBitmapChanged(object sender, EventArgs e)
     {
       EventHandler eventHandler;
-      if (null != (eventHandler = (EventHandler)this.BitmapChanged))
-        eventHandler(value0, value1);
+      if (null != (eventHandler = this.BitmapChanged))
+        eventHandler(sender, e);
     }
     
     /// <summary>

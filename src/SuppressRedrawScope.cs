@@ -21,8 +21,8 @@ namespace EvteTo.Horizon.Client.SDK
     public SuppressRedrawScope(IntPtr hwnd)
     {
       this.mHwnd = hwnd;
-      int localWindowLongPtr = OffscreenRender.GetWindowLong(hwnd, GWL_STYLE);
-      if(0 != (WS_VISIBLE & localWindowLongPtr))
+      int style = OffscreenRender.GetWindowLong(hwnd, GWL_STYLE);
+      if(0 != (WS_VISIBLE & style))
       {
         this.SuppressRedraw(true);
       }

@@ -29,7 +29,7 @@ namespace EvteTo.Horizon.Client.SDK
       if (this.mPtr != null)
         Module1.ReleaseBlock16(this.mPtr);
       this.mPtr = (RunningApplicationBlock*) block;
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     private unsafe void m_Destructor()
@@ -49,7 +49,7 @@ namespace EvteTo.Horizon.Client.SDK
     public unsafe RunningApplication* op_MemberSelection()
     {
       long pointer = *(long*) this.mPtr;
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return (RunningApplication*) pointer;
     }
 
@@ -72,8 +72,8 @@ namespace EvteTo.Horizon.Client.SDK
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
   }
 }
@@ -109,8 +109,8 @@ namespace EvteTo.Horizon.Client.SDK
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) (HorizonRunningApplication) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
   }
 }

@@ -1238,7 +1238,7 @@ namespace EvteTo.Horizon.Client.SDK
 				}
 				finally
 				{
-					((IDisposable)mServer).Dispose();
+					mServer.Dispose();
 				}
 			}
 			else

@@ -28,7 +28,7 @@ namespace EvteTo.Horizon.Client.SDK
       if (this.mPtr != null)
         Module1.ReleaseBlock16(this.mPtr);
       this.mPtr = (StorageDriveBlock*) block;
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     private unsafe void m_Destructor()
@@ -55,8 +55,8 @@ namespace EvteTo.Horizon.Client.SDK
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
 
     /// <summary>
@@ -65,7 +65,7 @@ namespace EvteTo.Horizon.Client.SDK
     public unsafe StorageDrive* op_MemberSelection()
     {
       long pointer = *(long*) this.mPtr;
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return (StorageDrive*) pointer;
     }
 
@@ -94,7 +94,7 @@ namespace EvteTo.Horizon.Client.SDK
       this.mStorageDrive = new StorageDriveHandle(storageDrive);
       this.mEventCallback = new StorageEventCallback(this.OnEventCallback);
       this.mEventCallback.set_Token(new CallbackToken(Module1.AddEventCallback(this.mStorageDrive.op_MemberSelection(), this.mEventCallback.GetFunction(), null)));
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     private unsafe int OnEventCallback(StorageDriveBlock* storageDrive, HzEvent @event, void* arg, ulong argSize, void* clientData)
@@ -131,7 +131,7 @@ namespace EvteTo.Horizon.Client.SDK
       get
       {
         HzStorageDriveState state = Module1.bky(this.mStorageDrive.op_MemberSelection());
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return (HorizonStorageDriveState) state;
       }
     }
@@ -141,7 +141,7 @@ namespace EvteTo.Horizon.Client.SDK
       get
       {
         HorizonEventT<IHorizonStorageDrive> horizonEventT = HorizonEventT<IHorizonStorageDrive>.GetEvent(ref this.mConnected);
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return horizonEventT;
       }
     }
@@ -151,7 +151,7 @@ namespace EvteTo.Horizon.Client.SDK
       get
       {
         HorizonEventT<IHorizonStorageDrive> horizonEventT = HorizonEventT<IHorizonStorageDrive>.GetEvent(ref this.mDisconnected);
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return horizonEventT;
       }
     }
@@ -164,7 +164,7 @@ namespace EvteTo.Horizon.Client.SDK
     public virtual unsafe bool Connect()
     {
       bool flag = Module1.bkz(this.mStorageDrive.op_MemberSelection());
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return flag;
     }
 
@@ -172,7 +172,7 @@ namespace EvteTo.Horizon.Client.SDK
     public virtual unsafe bool Disconnect()
     {
       bool flag = Module1.bla(this.mStorageDrive.op_MemberSelection());
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return flag;
     }
 
@@ -202,8 +202,8 @@ namespace EvteTo.Horizon.Client.SDK
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) (HorizonStorageDrive) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
 
     /// <summary>

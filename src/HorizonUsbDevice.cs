@@ -28,7 +28,7 @@ namespace EvteTo.Horizon.Client.SDK
       if (this.mPtr != null)
         Module1.ReleaseBlock16(this.mPtr);
       this.mPtr = (UsbDeviceBlock*) block;
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     private unsafe void m_Destructor()
@@ -55,8 +55,8 @@ namespace EvteTo.Horizon.Client.SDK
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
 
     /// <summary>
@@ -65,7 +65,7 @@ namespace EvteTo.Horizon.Client.SDK
     public unsafe UsbDevice* op_MemberSelection()
     {
       long pointer = *(long*) this.mPtr;
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return (UsbDevice*) pointer;
     }
 
@@ -94,7 +94,7 @@ namespace EvteTo.Horizon.Client.SDK
       this.mUsbDevice = new UsbDeviceHandle(usbDevice);
       this.mEventCallback = new UsbEventCallback(this.OnEventCallback);
       this.mEventCallback.set_Token(new CallbackToken(Module1.AddEventCallback(this.mUsbDevice.op_MemberSelection(), this.mEventCallback.GetFunction(), null)));
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     private unsafe int OnEventCallback(UsbDeviceBlock* usbDevice, HzEvent @event, void* arg, ulong argSize, void* clientData)
@@ -131,7 +131,7 @@ namespace EvteTo.Horizon.Client.SDK
       get
       {
         HzUsbDeviceState state = Module1.blb(this.mUsbDevice.op_MemberSelection());
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return (HorizonUsbDeviceState) state;
       }
     }
@@ -141,7 +141,7 @@ namespace EvteTo.Horizon.Client.SDK
       get
       {
         HorizonEventT<IHorizonUsbDevice> horizonEventT = HorizonEventT<IHorizonUsbDevice>.GetEvent(ref this.mConnected);
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return horizonEventT;
       }
     }
@@ -151,7 +151,7 @@ namespace EvteTo.Horizon.Client.SDK
       get
       {
         HorizonEventT<IHorizonUsbDevice> horizonEventT = HorizonEventT<IHorizonUsbDevice>.GetEvent(ref this.mDisconnected);
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return horizonEventT;
       }
     }
@@ -164,7 +164,7 @@ namespace EvteTo.Horizon.Client.SDK
     public virtual unsafe bool Connect()
     {
       bool flag = Module1.blc(this.mUsbDevice.op_MemberSelection());
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return flag;
     }
 
@@ -172,7 +172,7 @@ namespace EvteTo.Horizon.Client.SDK
     public virtual unsafe bool Disconnect()
     {
       bool flag = Module1.bld(this.mUsbDevice.op_MemberSelection());
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return flag;
     }
 
@@ -202,8 +202,8 @@ namespace EvteTo.Horizon.Client.SDK
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) (HorizonUsbDevice) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
 
     /// <summary>

@@ -65,8 +65,8 @@ namespace EvteTo.Horizon.Client.SDK
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) (SuppressRedrawScope) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
   }
 }

@@ -43,7 +43,7 @@ namespace EvteTo.Horizon.Client.SDK
         if (value != null)
           value.Dispose();
       }
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     /// <summary>
@@ -71,8 +71,8 @@ namespace EvteTo.Horizon.Client.SDK
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) (UsbEventCallback) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
 
     private void InternalDispose()
@@ -86,9 +86,9 @@ namespace EvteTo.Horizon.Client.SDK
     /// </summary>
     public unsafe void* GetFunction()
     {
-      IntPtr functionPointerForDelegate = Marshal.GetFunctionPointerForDelegate((Delegate) this.delegation);
-      void* pointer = functionPointerForDelegate.ToPointer();
-      GC.KeepAlive((object) this);
+      IntPtr function = Marshal.GetFunctionPointerForDelegate(this.delegation);
+      void* pointer = function.ToPointer();
+      GC.KeepAlive(this);
       return pointer;
     }
 

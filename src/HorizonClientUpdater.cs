@@ -326,13 +326,7 @@ namespace EvteTo.Horizon.Client.SDK
             // The null check comes first, so an updater with no callback handle is left as it is.
             if (mEventCallback != null && mEventCallback.GetFunction() != null)
             {
-                UpdaterCallbackHandle callbackHandle = mEventCallback;
-
-                if (callbackHandle != null)
-                {
-                    callbackHandle.Dispose();
-                }
-
+                mEventCallback.Dispose();
                 mEventCallback = null;
             }
         }

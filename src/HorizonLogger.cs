@@ -45,13 +45,7 @@ namespace EvteTo.Horizon.Client.SDK
             // The null check comes first, so a logger with no callback handle is left as it is.
             if (mCallback != null && mCallback.GetFunction() != null)
             {
-                LoggerCallbackHandle callbackHandle = mCallback;
-
-                if (callbackHandle != null)
-                {
-                    callbackHandle.Dispose();
-                }
-
+                mCallback.Dispose();
                 mCallback = null;
             }
         }

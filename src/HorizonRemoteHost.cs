@@ -153,8 +153,7 @@ namespace EvteTo.Horizon.Client.SDK
     /// </summary>
     protected override HandleRef BuildWindowCore(HandleRef hwndParent)
     {
-      IntPtr hostWnd = hwndParent.Handle;
-      if(this.Create(hostWnd))
+      if(this.Create(hwndParent.Handle))
       {
         return new HandleRef(this, this.mHostWnd.Handle);
       }
@@ -211,9 +210,7 @@ namespace EvteTo.Horizon.Client.SDK
     {
       if (this.mWindowState != WindowState.Minimized)
       {
-        double width = finalSize.Width;
-        double height = finalSize.Height;
-        this.OnResize(width, height);
+        this.OnResize(finalSize.Width, finalSize.Height);
       }
 
       return finalSize;

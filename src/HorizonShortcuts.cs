@@ -38,9 +38,7 @@ namespace EvteTo.Horizon.Client.SDK
     {
       foreach(var entity in that)
       {
-        List<string> translateShortcut = entity.Value;
-        string windowsKey = entity.Key;
-        this[windowsKey] = translateShortcut;
+        this[entity.Key] = entity.Value;
       }
     }
   }

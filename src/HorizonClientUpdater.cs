@@ -245,7 +245,7 @@ namespace EvteTo.Horizon.Client.SDK
         /// <summary>
         /// Reads the result of the update check from the native manager.
         /// </summary>
-        private unsafe void OnConnected()
+        private unsafe void OnUpdateChecked()
         {
             CdsNewVersion* version = Module1.EdsGetNewVersion(mCdsUpdateMgr.op_MemberSelection());
             GC.KeepAlive(this);
@@ -339,9 +339,9 @@ namespace EvteTo.Horizon.Client.SDK
             switch (@event)
             {
                 case HzCdsEvent.UPDATE_CHECK:
-                    // An update check result is passed to OnConnected instead of being raised
+                    // An update check result is passed to OnUpdateChecked instead of being raised
                     // directly as an event.
-                    OnConnected();
+                    OnUpdateChecked();
                     break;
                 // Begin events have no managed counterpart and are dropped on purpose.
                 case HzCdsEvent.DOWNLOAD_BEGIN:

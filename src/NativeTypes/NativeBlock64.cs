@@ -14,9 +14,9 @@ namespace NativeTypes
   {
     private long mStorage;
     
-    public static unsafe void Release(NativeBlock64* _this)
+    public static unsafe void Release(NativeBlock64* block)
     {
-      Module1.azi((mb*) _this);
+      Module1.azi((mb*) block);
     }
   }
 }

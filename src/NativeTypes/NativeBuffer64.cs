@@ -14,9 +14,9 @@ namespace NativeTypes
   {
     private long mStorage;
     
-    public static unsafe void Release(NativeBuffer64* _this)
+    public static unsafe void Release(NativeBuffer64* buffer)
     {
-      Module1.axg((kt*) _this);
+      Module1.axg((kt*) buffer);
     }
   }
 }
